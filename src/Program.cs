@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using Raylib_cs;
 using System.Collections.Generic;
+using WhatRemains;
 using WhatRemains.models;
 using WhatRemains.rendering;
 
@@ -204,7 +205,7 @@ class Program
         camera.Position = startingRoom.Location;
         camera.Target = startingRoom.Target;
 
-        string inputString = " !\"#$%&\'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~áčďéěíňóřšťúůýžÁČĎÉĚÍŇÓŘŠŤÚŮÝŽ…–—„“‚‘";
+        string inputString = " !\"#$%&\'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~áčďéěíňóřšťúůýžÁČĎÉĚÍŇÓŘŠŤÚŮÝŽ…–—„“”‚‘";
         int[] uniqueCodepoints = new int[inputString.Length];
 
         for (int i = 0; i < inputString.Length; i++)
@@ -856,7 +857,6 @@ class Program
         }
 
         UI.Unload();
-        Raylib.CloseWindow();
         Raylib.UnloadTexture(invLight);
         Raylib.UnloadTexture(invDark);
         Raylib.UnloadTexture(ziceIcon);
@@ -870,6 +870,8 @@ class Program
         {
             Raylib.UnloadTexture(pageTexture);
         }
+        toon.Dispose();
+        Raylib.CloseWindow();
 
         interactableObject makeAnimatedObject(string name, string path, Color color, Color hover, char axis, float dist, float speed, bool onlyAnimatedOnce = false)
         {

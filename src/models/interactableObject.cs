@@ -1,7 +1,5 @@
 using System.Numerics;
 using Raylib_cs;
-using scenes;
-using static scenes.GalleryScene;
 
 
 namespace WhatRemains.models;

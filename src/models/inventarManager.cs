@@ -1,4 +1,3 @@
-using scenes;
 
 namespace WhatRemains.models;
 

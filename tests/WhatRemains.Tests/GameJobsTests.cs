@@ -60,9 +60,10 @@ public class GameJobsTests
         interactableObject safe = new interactableObject("safe", Color.White, Box(3, -2, -18, 5.5f, 0.5f, -16.4f), Color.Gray, false, true);
         interactableObject button5 = new interactableObject("button5", Color.Orange, Box(3.9f, -0.8f, -16.4f, 4.2f, -0.5f, -16.25f), Color.Red, false, false);
         safe.AttachedObjects.Add(button5);
-        Assert.Same(button5, Hovered(Towards(new Vector3(6.5f, 0, -7), new Vector3(4.05f, -0.65f, -16.3f)), safe));
+        Ray throughSafeToButton = Towards(new Vector3(10, -0.65f, -16.45f), new Vector3(4, -0.65f, -16.45f)); // skrinka je bliz nez tlacitko
+        Assert.Same(button5, Hovered(throughSafeToButton, safe));
         button5.isActive = false;
-        Assert.Same(safe, Hovered(Towards(new Vector3(6.5f, 0, -7), new Vector3(4.05f, -0.65f, -16.3f)), safe));
+        Assert.Same(safe, Hovered(throughSafeToButton, safe));
 
         interactableObject hodiny = new interactableObject("hodinyprovazky", Color.White, Box(-21, -2, -4, -19, 4, -3), Color.Red, false, false);
         interactableObject hodinyDvirka = new interactableObject("hodinyDvirka", Color.White, Box(-20.5f, -0.8f, -2.95f, -19.5f, 0.2f, -2.9f), Color.Red, 'Y', 1, 2, true);

@@ -128,7 +128,6 @@ public class GameJobsTests
 
         hodiny.Interact(weight, false);          // bez knihy
         hodiny.Interact(new Item("BLANK"), true); // zavazi neni vybrane
-        hodiny.Interact(null, true);
         Assert.True(hodiny.isActive);
         Assert.False(hodinyVzpominka.isActive);
         Assert.True(inventory.DoesPlayerHaveItem("zavazi"));

@@ -441,7 +441,7 @@ class Program
             var ray = Raylib.GetMouseRay(Raylib.GetMousePosition(), camera);
             interactableObject? hoveredObject = null;
             
-            if (!showingBook || !dialogIsActive)
+            if (!showingBook && !dialogIsActive)
             {
                 float closestDistance = float.MaxValue;
                 foreach (interactableObject obj in allObjectsInRooms)

@@ -61,8 +61,8 @@ class Program
         Raylib.SetConfigFlags(ConfigFlags.FullscreenMode);
         Raylib.SetConfigFlags(ConfigFlags.VSyncHint);
 
-        int topBottomInventory = 1920 - 130;
-        int firstLowerInventory = 30;
+        int firstInventoryX = 1920 - 130;
+        int inventoryY = 30;
         Item currentItem = new Item("BLANK");
 
         Raylib.InitWindow(1920, 1080, "Evolution of Rememberence");
@@ -126,7 +126,7 @@ class Program
         Raylib.UnloadImage(inventoryImg);
         inventoryImg = Raylib.LoadImage(@"2D/zavaziINV.png");
         Raylib.ImageResize(ref inventoryImg, 100, 100);
-        Texture2D ziceIcon = Raylib.LoadTextureFromImage(inventoryImg);
+        Texture2D weightIcon = Raylib.LoadTextureFromImage(inventoryImg);
         Raylib.UnloadImage(inventoryImg);
         inventoryImg = Raylib.LoadImage(@"2D/kotoucINV.png");
         Raylib.ImageResize(ref inventoryImg, 100, 100);
@@ -535,21 +535,21 @@ class Program
             Texture2D selectedInventoryImg = invLight;
             for (int i = 0; i < 3; i++)
             {
-                int currentLowerInventory = topBottomInventory - (i * 130);
+                int currentInventoryX = firstInventoryX - (i * 130);
                 Rectangle invRec = new Rectangle(
-                    currentLowerInventory,
-                    firstLowerInventory, 
+                    currentInventoryX,
+                    inventoryY, 
                     100, 100);
                 Raylib.DrawTexture(invLight,
-                    currentLowerInventory,
-                    firstLowerInventory,
+                    currentInventoryX,
+                    inventoryY,
                     Color.White);
 
                 if (Raylib.CheckCollisionPointRec(mousePos, invRec)) // highlighting selected inventory item
                 {
                     Raylib.DrawTexture(invDark,
-                        currentLowerInventory,
-                        firstLowerInventory,
+                        currentInventoryX,
+                        inventoryY,
                         Color.White);
                     if (mousePress && !dialogIsActive)
                     {
@@ -574,18 +574,18 @@ class Program
                 {
 
                     Item invItem = inventory.Inventory[i];
-                    if (invItem.Name == "ZAVAZI") selectedInventoryImg = ziceIcon;
+                    if (invItem.Name == "ZAVAZI") selectedInventoryImg = weightIcon;
                     else if (invItem.Name == "SAFEFILMROLL") selectedInventoryImg = filmIcon;
                     else if (invItem.Name == "KOTOUC") selectedInventoryImg = safeFilmRollIcon;
                     else if (invItem.Name == "KNIHA") selectedInventoryImg = bookIcon;
                     else if (invItem.Name == "KOLECKO") selectedInventoryImg = wheelIcon;
 
                     if (currentItem == invItem && currentItem?.Name != "BLANK")
-                        Raylib.DrawTexture(invGlow, currentLowerInventory, firstLowerInventory, Color.White);
+                        Raylib.DrawTexture(invGlow, currentInventoryX, inventoryY, Color.White);
                     
                     if (invItem.Name != "HODINYVZPOMINKA" && invItem.Name != "SAFEVZPOMINKA")
-                        Raylib.DrawTexture(selectedInventoryImg, currentLowerInventory, firstLowerInventory - 5, Color.White); // I moved the  y cords up by 5 pixels so it fits the square better
-                    Raylib.DrawTexture(selectedInventoryImg, currentLowerInventory, firstLowerInventory, Color.White);
+                        Raylib.DrawTexture(selectedInventoryImg, currentInventoryX, inventoryY - 5, Color.White); // I moved the  y cords up by 5 pixels so it fits the square better
+                    Raylib.DrawTexture(selectedInventoryImg, currentInventoryX, inventoryY, Color.White);
                 }
             }
 
@@ -598,8 +598,8 @@ class Program
                     GameState.hintTimer = 0;
                     GameState.hintLevel = 0;
                 }
-                int invBookX = topBottomInventory;
-                int invBookY = firstLowerInventory + 120;
+                int invBookX = firstInventoryX;
+                int invBookY = inventoryY + 120;
                 Rectangle bookRec = new Rectangle(invBookX, invBookY, 100, 100);
 
                 if (Raylib.CheckCollisionPointRec(mousePos, bookRec))
@@ -859,7 +859,7 @@ class Program
         UI.Unload();
         Raylib.UnloadTexture(invLight);
         Raylib.UnloadTexture(invDark);
-        Raylib.UnloadTexture(ziceIcon);
+        Raylib.UnloadTexture(weightIcon);
         Raylib.UnloadTexture(filmIcon);
         Raylib.UnloadTexture(safeFilmRollIcon);
         Raylib.UnloadTexture(wheelIcon);

@@ -72,7 +72,7 @@ public static class UI
         float boxHeight = 160f;
 
         Vector2 mouse = Raylib.GetMousePosition();
-        Rectangle res = new Rectangle(
+        Rectangle boxRec = new Rectangle(
             margin, 
             screenHeight - boxHeight - margin, 
             screenWidth - (margin * 2), 
@@ -100,12 +100,12 @@ public static class UI
 
         // --- 3. VYKRESLENÍ (Grafika) ---
         Color bgColor = Raylib.Fade(Color.Black, 0.85f);
-        Raylib.DrawRectangleRounded(res, 0.15f, 10, bgColor);
-        Raylib.DrawRectangleRoundedLinesEx(res, 0.15f, 10, 2f, Color.LightGray);
+        Raylib.DrawRectangleRounded(boxRec, 0.15f, 10, bgColor);
+        Raylib.DrawRectangleRoundedLinesEx(boxRec, 0.15f, 10, 2f, Color.LightGray);
 
         if (_visibleChars > 0)
         {
-            Vector2 textPos = new Vector2(res.X + padding, res.Y + padding);
+            Vector2 textPos = new Vector2(boxRec.X + padding, boxRec.Y + padding);
             // Vyřízneme jen tu část řetězce, která je aktuálně animovaně odkrytá
             string animatedText = _currentDialogText.Substring(0, _visibleChars);
             
@@ -120,7 +120,7 @@ public static class UI
             string contText = "Click to continue...";
             
             Vector2 hintSize = Raylib.MeasureTextEx(customFont, contText, 24, 2);
-            Raylib.DrawTextEx(customFont, contText, new Vector2(res.X + res.Width - hintSize.X - padding, res.Y + res.Height - padding - 5f), 24, 2f, fadeColor);
+            Raylib.DrawTextEx(customFont, contText, new Vector2(boxRec.X + boxRec.Width - hintSize.X - padding, boxRec.Y + boxRec.Height - padding - 5f), 24, 2f, fadeColor);
         }
 
         return true; 

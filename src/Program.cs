@@ -210,7 +210,7 @@ class Program
 
         for (int i = 0; i < inputString.Length; i++)
         {
-            uniqueCodepoints[i] = (int)inputString[i];
+            uniqueCodepoints[i] = inputString[i];
         }
 
         string baseDir = AppDomain.CurrentDomain.BaseDirectory;

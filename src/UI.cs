@@ -71,7 +71,6 @@ public static class UI
         float padding = 25f;
         float boxHeight = 160f;
 
-        Vector2 mouse = Raylib.GetMousePosition();
         Rectangle boxRec = new Rectangle(
             margin, 
             screenHeight - boxHeight - margin, 

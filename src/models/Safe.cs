@@ -56,10 +56,9 @@ public static class Safe
         }
 
         // 1. Metoda vezme číslo z názvu tlačítka (např. "code5" nám dá char '5')
-        string p = button.Name;
-        char number = p[p.Length - 1];
+        char number = button.Name[button.Name.Length - 1];
         // 2. Uložení cifry => odečtením ASCII kódu '0' získáme číselnou hodnotu na pozici [DigitsEntered]
-        EnteredCombination[DigitsEntered] = number - 48;
+        EnteredCombination[DigitsEntered] = number - '0';
         // 3. Kolik číslic již je zadáno?
         DigitsEntered++;
         if (DigitsEntered == 3)
